@@ -34,6 +34,14 @@ public class FormCodeTests
         Assert.Equal("1234", Field(form, "PartNo"));
         Assert.Matches("^CR - 1234 - [0-9a-f-]{36}$", Field(form, "FileName"));
         Assert.NotEqual(Field(form, "FileName"), Field(again, "FileName"));
+
+        // A saved request reopened without launch parameters keeps its file name.
+        string saved = Path.GetTempFileName();
+        form.MainDataSource.Save(saved);
+        FormCode reopened = new FormCode(new XmlForm(saved));
+        File.Delete(saved);
+        reopened.Open(new Dictionary<string, string>());
+        Assert.Equal(Field(form, "FileName"), Field(reopened, "FileName"));
     }
 
     [Fact]
