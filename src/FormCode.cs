@@ -121,9 +121,10 @@ namespace Change_Request
             // The GUID suffix keeps file names unique even when two requests share a part number,
             // e.g. "CR - 1234 - " followed by a new GUID each time a new form loads; a saved form
             // keeps its file name, so saving it again updates the same file.
-            if (string.IsNullOrEmpty(root.SelectSingleNode("/my:myFields/my:HiddenFields/my:FileName", NamespaceManager).Value))
+            XPathNavigator fileName = root.SelectSingleNode("/my:myFields/my:HiddenFields/my:FileName", NamespaceManager);
+            if (string.IsNullOrEmpty(fileName.Value))
             {
-                root.SelectSingleNode("/my:myFields/my:HiddenFields/my:FileName", NamespaceManager).SetValue(string.Format("CR - {0} - {1}", partNo, Guid.NewGuid()));
+                fileName.SetValue(string.Format("CR - {0} - {1}", partNo, Guid.NewGuid()));
             }
         }
     }
