@@ -89,12 +89,11 @@ namespace Change_Request
                 root.SelectSingleNode("/my:myFields/my:HiddenFields/my:PartId", NamespaceManager).SetValue(partId);
             }
 
-            string partDetailsUrl;
             // The details link is set only when an ID was passed and is non-empty; otherwise the
             // PartDetailsUrl field keeps its template value.
             if (!string.IsNullOrEmpty(partId))
             {
-                partDetailsUrl = string.Format("http://portal.example/SitePages/Structure%20Browser.aspx?ID={0}", partId);
+                string partDetailsUrl = string.Format("http://portal.example/SitePages/Structure%20Browser.aspx?ID={0}", partId);
                 root.SelectSingleNode("/my:myFields/my:PartDetailsUrl", NamespaceManager).SetValue(partDetailsUrl);
             }
 
